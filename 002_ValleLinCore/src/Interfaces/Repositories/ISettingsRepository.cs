@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+
+namespace ValleLin.Core.Interfaces.Repositories
+{
+    /// <summary>
+    /// Saved grid column layouts, keyed by grid name.
+    /// </summary>
+    public interface ISettingsRepository
+    {
+        void SaveSettings(string gridName, List<GridColumnSetting> settings);
+        List<GridColumnSetting> LoadSettings(string gridName);
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections.Generic;
+
+namespace ValleLin.Core.Models
+{
+    /// <summary>
+    /// Current user's durable notification inbox.
+    /// </summary>
+    public sealed class UserNotificationInbox
+    {
+        /// <summary>
+        /// Stored separately, not counted from Notifications.
+        /// </summary>
+        public int UnreadCount { get; set; }
+
+        public List<UserNotification> Notifications { get; set; } = new();
+    }
+}
