@@ -32,3 +32,5 @@ public class ConsumptionResult
     /// <summary>Error message — populated when the operation could not proceed.</summary>
     public string? ErrorMessage { get; set; }
 }
+
+public class LotConsumption { }

@@ -63,3 +63,6 @@ public class InventorySearchRow
     // Site / sublocation that scopes this inventory.
     public string? SiteName { get; set; }
 }
+
+/// <summary>A lot found by the inventory search; the same row as InventorySearchRow.</summary>
+public class LotSearchResult : InventorySearchRow { }

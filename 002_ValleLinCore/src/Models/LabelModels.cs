@@ -129,3 +129,23 @@ public sealed class LabelLayout
     public decimal GridSnapMm { get; set; } = 0.5m;   // snap to grid in mm; 0 = no snap
     public decimal MarginMm { get; set; } = 2m;   // safe print margin inside label
 }
+
+public sealed class LabelTemplate
+{
+    public int LabelTemplateId { get; set; }
+}
+
+public sealed class LabelTemplateRevision { }
+
+public sealed class LabelBatch
+{
+    public int LabelBatchId { get; set; }
+    public string BatchCode { get; set; } = string.Empty;
+}
+
+public sealed class LabelBatchValidationResult { }
+
+public sealed class PrintJob
+{
+    public int PrintJobId { get; set; }
+}

@@ -61,3 +61,5 @@ public sealed class ProductionMaterialReadinessLine
     public string StatusCode { get; set; } = "Ready";
     public List<ProductionReadinessDiagnostic> Diagnostics { get; set; } = new();
 }
+
+public sealed class ProductionReadinessDiagnostic { }

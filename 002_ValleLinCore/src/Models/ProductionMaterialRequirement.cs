@@ -74,3 +74,9 @@ public sealed class ProductionMaterialSupplierOption
     public DateTime SupplyRequiredDate { get; set; }
     public DateTime OrderByDate { get; set; }
 }
+
+public sealed class ProductionPlanningDiagnostic { }
+
+public sealed class ProductionMaterialPlanningRequest { }
+
+public sealed class ProductionMaterialPlanningProjection { }

@@ -67,3 +67,9 @@ public sealed class ProductionSourceScopeEntry
     /// </summary>
     public bool CoversWholeLocation => BinId is null;
 }
+
+public sealed class ProductionSourceScopeDiagnostic
+{
+    /// <summary>Info, Warning or Error (ProductionSourceScopeDiagnosticSeverities).</summary>
+    public string Severity { get; set; } = string.Empty;
+}

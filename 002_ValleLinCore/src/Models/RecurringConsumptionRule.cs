@@ -46,7 +46,7 @@ public class RecurringConsumptionRule
     public string? Notes { get; set; }
 
     public string IntervalDescription
-        => $"Every {IntervalValue} {IntervalType}{(IntervalValue != 1 ? "s" : "")}";
+        => $"Every {IntervalValue} {((IntervalType ?? "Daily").Trim().ToLowerInvariant() switch { "weekly" => "Week", "monthly" => "Month", _ => "Day" })}{(IntervalValue != 1 ? "s" : "")}";
 
     public DateTime ComputeNextRunFrom(DateTime referenceUtc)
     {

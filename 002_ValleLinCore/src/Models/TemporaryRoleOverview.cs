@@ -11,4 +11,6 @@ namespace ValleLin.Core.Models
         public List<TemporaryRoleRequestRecord> Requests { get; set; } = new();
         public List<TemporaryRoleAssignmentRecord> Assignments { get; set; } = new();
     }
+
+    public sealed class TemporaryRoleOption { }
 }

@@ -14,4 +14,6 @@ namespace ValleLin.Core.Models
 
         public List<UserNotification> Notifications { get; set; } = new();
     }
+
+    public sealed class UserNotification { }
 }

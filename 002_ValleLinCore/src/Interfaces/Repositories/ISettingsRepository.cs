@@ -10,4 +10,9 @@ namespace ValleLin.Core.Interfaces.Repositories
         void SaveSettings(string gridName, List<GridColumnSetting> settings);
         List<GridColumnSetting> LoadSettings(string gridName);
     }
+
+    /// <summary>
+    /// One saved column of a grid layout.
+    /// </summary>
+    public class GridColumnSetting { }
 }

@@ -24,4 +24,6 @@ namespace ValleLin.Core.Interfaces.Repositories
         /// </summary>
         void SaveVendorTaxes(int vendorId, IEnumerable<int> taxIds);
     }
+
+    public class Tax { }
 }

@@ -1,0 +1,6 @@
+namespace ValleLin.Core.Models
+{
+    public sealed class TemporaryRoleRequestCommand
+    {
+    }
+}
