@@ -109,7 +109,7 @@ namespace ValleLin.Client
         /// is not JSON is returned trimmed; valid JSON without those fields, or an empty body,
         /// gives the fallback.
         /// </summary>
-        private static string ReadError(string body, string fallback)
+        internal static string ReadError(string body, string fallback)
         {
             try
             {

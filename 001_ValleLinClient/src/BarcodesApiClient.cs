@@ -23,5 +23,5 @@ public class BarcodesApiClient : ApiClientBase, IBarcodesRepository
     /// </summary>
     public void Upsert(Barcode b) => Post("api/barcodes", b);
 
-    public void Delete(string barcode) => base.Delete($"api/barcodes/{Uri.EscapeDataString(barcode)}");
+    public new void Delete(string barcode) => base.Delete($"api/barcodes/{Uri.EscapeDataString(barcode)}");
 }

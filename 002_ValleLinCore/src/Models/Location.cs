@@ -37,6 +37,7 @@ public class LocationType { }
 public class ProductionLine
 {
     public int ProductionLineId { get; set; }
+    public string Name { get; set; } = string.Empty;
     public int? ParentLocationId { get; set; }
     public string ParentLocationName { get; set; } = string.Empty;
     public string ParentLocationPath { get; set; } = string.Empty;

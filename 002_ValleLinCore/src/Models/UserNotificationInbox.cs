@@ -15,5 +15,12 @@ namespace ValleLin.Core.Models
         public List<UserNotification> Notifications { get; set; } = new();
     }
 
-    public sealed class UserNotification { }
+    public sealed class UserNotification
+    {
+        public DateTime CreatedUtc { get; set; }
+        public string Title { get; set; } = string.Empty;
+        public string Message { get; set; } = string.Empty;
+        public string Category { get; set; } = string.Empty;
+        public string Severity { get; set; } = string.Empty;
+    }
 }

@@ -14,15 +14,10 @@ public sealed class TransactionContext
     public string? SessionId { get; set; }
 
     /// <summary>
-    /// The signed-in session's context for this process; null until the session sets it.
+    /// The context of this process's session: the server knows the user from the bearer token,
+    /// so only the device is named here.
     /// </summary>
-    public static TransactionContext? Current { get; set; }
-
-    /// <summary>
-    /// The session's context, or one naming only this device when no session has set it.
-    /// </summary>
-    public static TransactionContext FromSession() =>
-        Current ?? new TransactionContext { DeviceId = Environment.MachineName };
+    public static TransactionContext FromSession() => new() { DeviceId = Environment.MachineName };
 }
 
 /// <summary>Response of the transfer verbs.</summary>

@@ -1,0 +1,13 @@
+namespace ValleLin.Client;
+
+/// <summary>
+/// Severity of a SystemLogEntry; Confirm and Error are never filtered out.
+/// </summary>
+public enum SystemLogLevel
+{
+    Debug,
+    Info,
+    Confirm,
+    Warn,
+    Error
+}
