@@ -54,9 +54,9 @@ public sealed class MobileAuthService
         // so roughly a minute before giving up.
         string? resolvedBaseUrl = await ApiHandshake.ResolveReadyBaseUrlAsync(
             serverUrl,
-            attempts: 10,
-            delayMilliseconds: 1500,
-            requestTimeoutSeconds: 5);
+            maxAttempts: 10,
+            retryDelayMs: 1500,
+            timeoutSeconds: 5);
         if (resolvedBaseUrl is null)
         {
             throw new ApiNotReadyException(
