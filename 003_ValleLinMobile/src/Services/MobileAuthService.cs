@@ -106,7 +106,8 @@ public sealed class MobileAuthService
         if (string.IsNullOrWhiteSpace(token))
             return;
 
-        var serverUrl = SavedServerUrl;
+        // The URL sign-in resolved and saved; SavedServerUrl is the typed entry for the login field.
+        var serverUrl = Preferences.Default.Get(ServerPreferenceKey, SavedServerUrl);
         try
         {
             // Restore skips the readiness handshake, so an unreachable server lands in the catch
