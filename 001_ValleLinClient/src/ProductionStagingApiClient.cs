@@ -19,8 +19,8 @@ public sealed class ProductionStagingApiClient : ApiClientBase, IProductionStagi
             request)!;
 
     public ProductionLineInventorySnapshot GetLineInventory(int productionOrderId) =>
-        Get<ProductionLineInventorySnapshot>($"api/production/{productionOrderId}/line-inventory");
+        GetStrict<ProductionLineInventorySnapshot>($"api/production/{productionOrderId}/line-inventory");
 
     public ProductionCompletionPreview GetCompletionPreview(int productionOrderId) =>
-        Get<ProductionCompletionPreview>($"api/production/{productionOrderId}/completion-preview");
+        GetStrict<ProductionCompletionPreview>($"api/production/{productionOrderId}/completion-preview");
 }

@@ -11,7 +11,7 @@ public class UserNotificationApiClient : ApiClientBase, IUserNotificationService
     public UserNotificationApiClient(HttpClient http) : base(http) { }
 
     public UserNotificationInbox GetInbox(bool unreadOnly = false, int limit = 100) =>
-        Get<UserNotificationInbox>($"api/notifications/inbox?unreadOnly={(unreadOnly ? "true" : "false")}&limit={limit}") ?? new();
+        GetStrict<UserNotificationInbox>($"api/notifications/inbox?unreadOnly={(unreadOnly ? "true" : "false")}&limit={limit}");
 
     public int GetUnreadCount() => Get<int>("api/notifications/unread-count");
 
