@@ -6,7 +6,9 @@ namespace ValleLin.Mobile.Services;
 /// <summary>
 /// Authenticated reads and account actions for the mobile screens, each over the Client's own API
 /// class and a short-lived client from the current session. A missing session or a 401 surfaces as
-/// UnauthorizedAccessException and a 403 as MobileAccessDeniedException with the server's text.
+/// UnauthorizedAccessException and a 403 as MobileAccessDeniedException with the server's text;
+/// the Client's lenient list reads (items, lots, locations, bins, lines) answer a failure with an
+/// empty list instead.
 /// </summary>
 public sealed class MobileApiService
 {
