@@ -1,5 +1,6 @@
 using System.Net;
 using ValleLin.Client;
+using ValleLin.Tests.Mobile;
 
 namespace ValleLin.Tests.Client;
 
@@ -33,20 +34,20 @@ public class ConnectionTests
     public async Task Readiness_needs_three_successes_in_a_row(string statuses, int attempts, bool ready, int probes)
     {
         var queue = new Queue<int>(statuses.Split(',').Select(int.Parse));
-        using var server = new LoopbackServer((_, _) => (queue.Count > 0 ? queue.Dequeue() : 500, ""));
+        using var server = new FakeApi().On("GET api/auth/ready", _ => (queue.Count > 0 ? queue.Dequeue() : 500, ""));
 
         Assert.Equal(ready, await ApiHandshake.WaitForReadyAsync(server.BaseUrl + "/", attempts, 0, 5));
-        Assert.Equal(probes, server.Requests.Count);
-        Assert.All(server.Requests, r => Assert.Equal("/api/auth/ready", r.Path));
+        Assert.Equal(probes, server.Calls.Count);
+        Assert.All(server.Calls, r => Assert.Equal("api/auth/ready", r.Path));
     }
 
     [Fact]
     public async Task Resolving_returns_the_ready_candidate_or_null()
     {
-        using var server = new LoopbackServer((_, _) => (200, ""));
+        using var server = new FakeApi().On("GET api/auth/ready", "");
 
         Assert.Equal(server.BaseUrl, await ApiHandshake.ResolveReadyBaseUrlAsync(server.BaseUrl + "/", 3, 0, 5));
-        Assert.Null(await ApiHandshake.ResolveReadyBaseUrlAsync($"http://127.0.0.1:{LoopbackServer.FreePort()}", 3, 0, 2));
+        Assert.Null(await ApiHandshake.ResolveReadyBaseUrlAsync($"http://127.0.0.1:{FakeApi.FreePort()}", 3, 0, 2));
         Assert.False(ApiHandshake.WaitForReady("", 3, 0, 1));
     }
 
@@ -115,16 +116,13 @@ public class ConnectionTests
     public void Login_and_create_returns_a_wired_session()
     {
         var meCalls = 0;
-        using var server = new LoopbackServer((method, path) => path switch
-        {
-            "/api/auth/login" => (200, """{"userId":9,"token":"jwt-9","username":"sam"}"""),
+        using var server = new FakeApi()
+            .On("POST api/auth/login", """{"userId":9,"token":"jwt-9","username":"sam"}""")
             // The server may accept a login before it can answer the current-user call.
-            "/api/auth/me" => ++meCalls < 2
+            .On("GET api/auth/me", _ => ++meCalls < 2
                 ? (503, "")
-                : (200, """{"userId":9,"username":"sam","isActive":true,"role":" ","roles":["supervisor"],"permissions":["production.runs.execute"]}"""),
-            "/api/vendors" => (200, """[{"vendorId":3}]"""),
-            _ => (404, "")
-        });
+                : (200, """{"userId":9,"username":"sam","isActive":true,"role":" ","roles":["supervisor"],"permissions":["production.runs.execute"]}"""))
+            .On("GET api/vendors", """[{"vendorId":3}]""");
 
         var result = ApiHandshake.LoginAndCreate(server.BaseUrl, "sam", "pw");
 
@@ -133,13 +131,13 @@ public class ConnectionTests
         Assert.Equal(["production.runs.execute"], result.Permissions);
         Assert.Equal(server.BaseUrl, result.ServiceContainer.ApiBaseUrl);
         Assert.Single(result.ServiceContainer.Vendors!.GetAll());
-        Assert.Equal("Bearer jwt-9", server.Requests.Last().Authorization);
+        Assert.Equal("jwt-9", server.Calls.Last().Bearer);
     }
 
     [Fact]
     public void Login_and_create_gives_up_when_the_session_never_loads()
     {
-        using var server = new LoopbackServer((_, path) => path == "/api/auth/login" ? (200, """{"userId":1,"token":"t"}""") : (401, ""));
+        using var server = new FakeApi().On("POST api/auth/login", """{"userId":1,"token":"t"}""").On("GET api/auth/me", "", 401);
 
         var error = Assert.Throws<InvalidOperationException>(() => ApiHandshake.LoginAndCreate(server.BaseUrl, "a", "b"));
         Assert.IsType<UnauthorizedAccessException>(error.InnerException);
@@ -166,7 +164,7 @@ public class ConnectionTests
     [Fact]
     public void Container_fills_every_slot_and_routes_client_log_lines_by_level()
     {
-        var deadUrl = $"http://127.0.0.1:{LoopbackServer.FreePort()}";
+        var deadUrl = $"http://127.0.0.1:{FakeApi.FreePort()}";
         var container = ServiceContainer.CreateFromApi(deadUrl, "jwt");
 
         var empty = typeof(ServiceContainer).GetProperties()

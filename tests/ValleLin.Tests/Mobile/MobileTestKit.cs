@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using IElement = AngleSharp.Dom.IElement;
@@ -127,7 +128,7 @@ public sealed class FakeApi : IDisposable
 
     public FakeApi()
     {
-        BaseUrl = $"http://127.0.0.1:{LoopbackServer.FreePort()}";
+        BaseUrl = $"http://127.0.0.1:{FreePort()}";
         _listener.Prefixes.Add(BaseUrl + "/");
         _listener.Start();
         _ = Task.Run(ServeAsync);
@@ -136,6 +137,15 @@ public sealed class FakeApi : IDisposable
 
     public string BaseUrl { get; }
     public List<Call> Calls { get; } = [];
+
+    public static int FreePort()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return port;
+    }
 
     public FakeApi On(string route, object? body, int status = 200) => On(route, _ => (status, body));
 
