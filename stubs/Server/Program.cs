@@ -17,8 +17,9 @@
 // Paths are compared without the query, without case. A path whose last segment is a number is an
 // "id path" (api/items/5: collection api/items, id 5).
 //   POST   The body is stored as a record of the collection at the path (an array: each element),
-//          and answered with its id. If a value was PUT at the path, POST answers that value instead
-//          (query-style POSTs, e.g. api/production/staging-workbench). An empty body answers 204.
+//          and answered as stored: the body, each record with its id field set. If a value was PUT at
+//          the path, POST answers that value instead (query-style POSTs, e.g.
+//          api/production/staging-workbench). An empty body answers 204.
 //   PUT    An object PUT at an id path replaces (or adds) that record of the collection; anything
 //          else is kept as the path's value.
 //   GET    A collection path lists its records; query values that name a field filter them (a

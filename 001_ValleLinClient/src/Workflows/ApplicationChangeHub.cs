@@ -32,6 +32,7 @@ public sealed class ApplicationChangeHub
     public void SetTransportState(ApplicationChangeTransportState state, string? detail = null)
     {
         ApplicationChangeTransportStatus status;
+        detail = string.IsNullOrWhiteSpace(detail) ? null : detail.Trim();
         lock (_gate)
         {
             // A repeat of the same state and detail raises no event.
@@ -43,7 +44,7 @@ public sealed class ApplicationChangeHub
             status = new ApplicationChangeTransportStatus(
                 state,
                 DateTimeOffset.UtcNow,
-                string.IsNullOrWhiteSpace(detail) ? null : detail.Trim());
+                detail);
             _transportStatus = status;
         }
 

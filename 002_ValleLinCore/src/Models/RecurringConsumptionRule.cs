@@ -46,7 +46,18 @@ public class RecurringConsumptionRule
     public string? Notes { get; set; }
 
     public string IntervalDescription
-        => $"Every {IntervalValue} {((IntervalType ?? "Daily").Trim().ToLowerInvariant() switch { "weekly" => "Week", "monthly" => "Month", _ => "Day" })}{(IntervalValue != 1 ? "s" : "")}";
+    {
+        get
+        {
+            var unit = (IntervalType ?? "Daily").Trim().ToLowerInvariant() switch
+            {
+                "weekly"  => "Week",
+                "monthly" => "Month",
+                _         => "Day",
+            };
+            return $"Every {IntervalValue} {unit}{(IntervalValue != 1 ? "s" : "")}";
+        }
+    }
 
     public DateTime ComputeNextRunFrom(DateTime referenceUtc)
     {

@@ -346,6 +346,6 @@ public class ItemBrowsePage : ComponentBase
         MobileAccessDeniedException or UnauthorizedAccessException => ex.Message,
         TaskCanceledException => "The inventory request timed out. Check the network and try again.",
         HttpRequestException => "The app could not reach the inventory endpoints. Check the server connection and try again.",
-        _ => "STORM returned an unexpected response while loading inventory."
+        _ => "The server returned an unexpected response while loading inventory."
     };
 }

@@ -119,7 +119,7 @@ public class OverviewPage : ComponentBase
         }
         catch (Exception)
         {
-            _error = "STORM returned an unexpected response while loading lines.";
+            _error = "The server returned an unexpected response while loading lines.";
         }
         finally
         {

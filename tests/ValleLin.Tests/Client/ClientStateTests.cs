@@ -137,6 +137,7 @@ public class ClientStateTests
         hub.SetTransportState(ApplicationChangeTransportState.Offline);
         hub.SetTransportState(ApplicationChangeTransportState.Online, " connected ");
         hub.SetTransportState(ApplicationChangeTransportState.Online, "connected");
+        hub.SetTransportState(ApplicationChangeTransportState.Online, " connected ");
         Assert.Single(states);
         Assert.Equal((ApplicationChangeTransportState.Online, "connected"), (hub.TransportStatus.State, hub.TransportStatus.Detail));
     }
