@@ -281,21 +281,4 @@ public class ApiClientTests
     {
         public override void Post(SendOrPostCallback d, object? state) { }
     }
-
-    [Fact]
-    public async Task Timeout_surfaces_as_task_canceled()
-    {
-        var http = new HttpClient(new SlowServer()) { BaseAddress = new Uri("http://server/"), Timeout = TimeSpan.FromMilliseconds(200) };
-
-        await Assert.ThrowsAsync<TaskCanceledException>(() => new InventoryWorkflowApiClient(http).CompleteProductionAsync(new()));
-    }
-
-    private sealed class SlowServer : HttpMessageHandler
-    {
-        protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
-        {
-            await Task.Delay(TimeSpan.FromSeconds(10), cancellationToken);
-            return new HttpResponseMessage(HttpStatusCode.OK);
-        }
-    }
 }

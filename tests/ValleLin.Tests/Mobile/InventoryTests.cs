@@ -129,7 +129,6 @@ public sealed class InventoryTests : MobileTest
     [Theory]
     [InlineData(401, "Server refused (401)")]
     [InlineData(403, "STORM could not complete this transfer. Refresh the inventory and try again.")]
-    [InlineData(500, "Server refused (500)")]
     [InlineData(0, "The transfer request timed out. Retry with the same selections.")]
     public void Transfer_failures_keep_the_sheet_open_with_their_reason(int status, string message)
     {

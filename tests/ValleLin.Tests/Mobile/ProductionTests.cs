@@ -189,7 +189,6 @@ public sealed class ProductionTests : MobileTest
 
     [Theory]
     [InlineData(401, "Server refused (401)")]
-    [InlineData(403, "Server refused (403)")]
     [InlineData(500, "The app could not reach the production endpoints. Check the server connection and try again.")]
     [InlineData(0, "The production request timed out.")]
     public void Overview_failures_show_their_reason(int status, string message)

@@ -73,7 +73,9 @@ public sealed class SessionAndShellTests : MobileTest
     [InlineData(500, false)]
     public async Task Restore_signs_in_with_the_stored_token_or_drops_it(int me, bool restored)
     {
+        // As a sign-in leaves the device: the typed entry ("plant-7") differs from the URL it resolved to.
         Preferences.Default.Set("storm.mobile.server_url", Api.BaseUrl);
+        Get<MobileConnectionProfileStore>().RecordSuccessfulConnection("plant-7", Api.BaseUrl);
         await SecureStorage.Default.SetAsync("storm.mobile.jwt", "stored-token");
         Api.On("GET api/auth/me", _ => (me, new { userId = 4, username = "operator", permissions = new[] { "inventory.view" } }));
 
