@@ -436,10 +436,14 @@ public static class ItemInheritanceResolver
         if (parent?.IsGeneric == true)
         {
             resolved.DefaultLocationId ??= parent.DefaultLocationId;
-            resolved.DefaultUomCode ??= parent.DefaultUomCode;
+            resolved.DefaultUomCode = string.IsNullOrWhiteSpace(resolved.DefaultUomCode)
+                ? parent.DefaultUomCode
+                : resolved.DefaultUomCode;
             resolved.DefaultShelfLifeDays ??= parent.DefaultShelfLifeDays;
             resolved.DefaultUnitSize ??= parent.DefaultUnitSize;
-            resolved.DefaultUnitSizeUom ??= parent.DefaultUnitSizeUom;
+            resolved.DefaultUnitSizeUom = string.IsNullOrWhiteSpace(resolved.DefaultUnitSizeUom)
+                ? parent.DefaultUnitSizeUom
+                : resolved.DefaultUnitSizeUom;
             resolved.QuantityPrecision ??= parent.QuantityPrecision;
             resolved.StorageType = string.IsNullOrWhiteSpace(resolved.StorageType)
                 ? parent.StorageType

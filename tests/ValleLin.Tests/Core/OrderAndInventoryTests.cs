@@ -156,12 +156,12 @@ public class InventoryRecordTests
     {
         var parent = new Item
         {
-            ItemCode = "GEN-1", Name = "Flour", IsGeneric = true, DefaultUomCode = "kg", StorageType = "Dry",
+            ItemCode = "GEN-1", Name = "Flour", IsGeneric = true, DefaultUomCode = "kg", DefaultUnitSizeUom = "g", StorageType = "Dry",
             Brand = "Mill", MinStockLevel = 5m, DefaultShelfLifeDays = 90, QuantityPrecision = 3
         };
         var child = new Item
         {
-            ItemCode = "F-1", Name = "Flour 1kg", ParentItemCode = " gen-1 ", StorageType = " ",
+            ItemCode = "F-1", Name = "Flour 1kg", ParentItemCode = " gen-1 ", DefaultUomCode = " ", DefaultUnitSizeUom = "", StorageType = " ",
             Brand = "Own", DefaultShelfLifeDays = 30, MaxStockLevel = 8m
         };
 
@@ -170,9 +170,9 @@ public class InventoryRecordTests
         Assert.Equal(2, resolved.Count);
         var r = resolved[1];
         Assert.NotSame(child, r);
-        Assert.Equal(("kg", "Dry", "Own", 5m, 8m, 30, 3), (r.DefaultUomCode, r.StorageType, r.Brand, r.MinStockLevel, r.MaxStockLevel, r.DefaultShelfLifeDays, r.QuantityPrecision));
+        Assert.Equal(("kg", "g", "Dry", "Own", 5m, 8m, 30, 3), (r.DefaultUomCode, r.DefaultUnitSizeUom, r.StorageType, r.Brand, r.MinStockLevel, r.MaxStockLevel, r.DefaultShelfLifeDays, r.QuantityPrecision));
         Assert.Equal(("F-1", " gen-1 "), (r.ItemCode, r.ParentItemCode));
-        Assert.Null(child.DefaultUomCode);
+        Assert.Equal(" ", child.DefaultUomCode);
     }
 
     [Fact]
