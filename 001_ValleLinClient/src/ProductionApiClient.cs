@@ -24,11 +24,11 @@ public class ProductionApiClient : ApiClientBase, IProductionRepository
         => Get<ProductionOrder>($"api/production/by-docnum/{num}");
 
     /// <summary>
-    /// Only the code is escaped. The qty is formatted with the current culture, so a culture that
-    /// uses a decimal comma would send "2,5" rather than "2.5".
+    /// Only the code is escaped. The qty is formatted with the invariant culture, so a culture that
+    /// uses a decimal comma still sends "2.5" rather than "2,5".
     /// </summary>
     public ProductionOrder? CreateTemplateFromRecipe(string code, decimal qty)
-        => Get<ProductionOrder>($"api/production/template?code={Uri.EscapeDataString(code)}&qty={qty}");
+        => Get<ProductionOrder>(FormattableString.Invariant($"api/production/template?code={Uri.EscapeDataString(code)}&qty={qty}"));
 
     public ProductionOrder? ResolveGenerics(ProductionOrder order)
         => PostReturn<ProductionOrder, ProductionOrder>("api/production/resolve-generics", order);

@@ -62,11 +62,11 @@ public class PurchaseOrderApiClient : ApiClientBase, IPurchaseOrderRepository
     }
 
     /// <summary>
-    /// The decimal quantity is formatted with the current culture, the same as in the longer
+    /// The decimal quantity is formatted with the invariant culture, the same as in the longer
     /// overload.
     /// </summary>
     public void UpdateLineReceived(int lineId, decimal qtyJustReceived)
-        => Put($"api/purchase-orders/lines/{lineId}/received?qty={qtyJustReceived}");
+        => Put(FormattableString.Invariant($"api/purchase-orders/lines/{lineId}/received?qty={qtyJustReceived}"));
 
     /// <summary>
     /// actualCost and changedBy are sent only when given; a blank changedBy is left out rather than
@@ -75,8 +75,8 @@ public class PurchaseOrderApiClient : ApiClientBase, IPurchaseOrderRepository
     public void UpdateLineReceived(int lineId, decimal qtyJustReceived,
         decimal? actualUnitCost, string? changedBy)
     {
-        var url = $"api/purchase-orders/lines/{lineId}/received?qty={qtyJustReceived}";
-        if (actualUnitCost.HasValue) url += $"&actualCost={actualUnitCost.Value}";
+        var url = FormattableString.Invariant($"api/purchase-orders/lines/{lineId}/received?qty={qtyJustReceived}");
+        if (actualUnitCost.HasValue) url += FormattableString.Invariant($"&actualCost={actualUnitCost.Value}");
         if (!string.IsNullOrWhiteSpace(changedBy)) url += $"&changedBy={Uri.EscapeDataString(changedBy)}";
         Put(url);
     }

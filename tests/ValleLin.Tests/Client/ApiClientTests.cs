@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Net;
 using System.Text;
 using ValleLin.Client;
@@ -23,6 +24,15 @@ public class ApiClientTests
 
     private static string BodyOf(FakeServer server, string request) =>
         server.Requests.Single(r => $"{r.Method} {r.Path}" == request).Body;
+
+    /// <summary>Runs the calls under a culture that writes decimals with a comma.</summary>
+    private static void WithDecimalComma(Action calls)
+    {
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try { calls(); }
+        finally { CultureInfo.CurrentCulture = culture; }
+    }
 
     [Fact]
     public void Master_data_clients()
@@ -62,6 +72,7 @@ public class ApiClientTests
             ("POST api/recipes", """{"recipeId":12,"recipeNumber":1012}"""),
             ("POST api/production", """{"productionOrderId":40,"docNum":7,"version":2,"warnings":null}"""),
             ("GET api/production/40", """{"productionOrderId":40,"status":"Released"}"""),
+            ("GET api/production/template?code=BREAD&qty=2.5", """{"itemCode":"BREAD"}"""),
             ("POST api/inventory-workflows/production-runs/start", """{"wasReplay":true,"idempotencyKey":"run-0001"}"""),
             ("POST api/inventory-workflows/production-completions", """{"outputLotId":77,"completedQuantity":10}"""));
         var http = server.Client();
@@ -77,6 +88,7 @@ public class ApiClientTests
         Assert.Equal((12, 1012), (recipe.RecipeId, recipe.RecipeNumber));
         Assert.Equal((40, 7, 2, 0), (order.ProductionOrderId, order.DocNum, order.Version, order.Warnings.Count));
         Assert.Equal("Released", new ProductionApiClient(http).GetById(40)!.Status);
+        WithDecimalComma(() => Assert.Equal("BREAD", new ProductionApiClient(http).CreateTemplateFromRecipe("BREAD", 2.5m)!.ItemCode));
         Assert.Equal((true, "run-0001"), (started.WasReplay, started.IdempotencyKey));
         Assert.Equal(77, completed.OutputLotId);
         Assert.Contains("\"productionOrderId\":40", BodyOf(server, "POST api/inventory-workflows/production-runs/start"));
@@ -116,9 +128,16 @@ public class ApiClientTests
             ("POST api/purchase-orders/9/submit?expectedVersion=3&changedBy=ann%20b", """{"poId":9,"version":4}"""),
             ("POST api/purchase-orders/9/attachments", """{"documentRecordId":2,"fileName":"a.pdf"}"""),
             ("GET api/purchase-orders/9/attachments/2/content", "PDF"),
-            ("DELETE api/purchase-orders/9/attachments/2", ""));
+            ("DELETE api/purchase-orders/9/attachments/2", ""),
+            ("PUT api/purchase-orders/lines/5/received?qty=0.5", ""),
+            ("PUT api/purchase-orders/lines/5/received?qty=2.5&actualCost=1.25", ""));
         var http = server.Client();
         var attachments = new PurchaseOrderAttachmentApiClient(http);
+        WithDecimalComma(() =>
+        {
+            new PurchaseOrderApiClient(http).UpdateLineReceived(5, 0.5m);
+            new PurchaseOrderApiClient(http).UpdateLineReceived(5, 2.5m, 1.25m, " ");
+        });
 
         Assert.Equal(4, new PurchaseOrderApiClient(http).Submit(9, 3, "ann b").Version);
         Assert.Equal(2, attachments.Upload(9, Encoding.UTF8.GetBytes("%PDF"), "a.pdf", "application/pdf", null, " ").DocumentRecordId);
