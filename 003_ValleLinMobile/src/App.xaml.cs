@@ -4,17 +4,18 @@ namespace ValleLin.Mobile;
 
 public partial class App : Application
 {
-    private readonly MainPage _mainPage;
+    private readonly IServiceProvider _services;
 
-    public App(MainPage mainPage)
+    public App(IServiceProvider services)
     {
         InitializeComponent();
-        _mainPage = mainPage;
+        _services = services;
     }
 
     /// <summary>
-    /// The main page is a DI singleton, so every window created here shows the same page instance.
+    /// A page belongs to one window, so every window created here gets its own main page; the
+    /// services behind it are singletons, so each window shows the same session.
     /// </summary>
     protected override Window CreateWindow(IActivationState? activationState)
-        => new(_mainPage);
+        => new(_services.GetRequiredService<MainPage>());
 }

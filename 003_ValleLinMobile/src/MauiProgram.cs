@@ -17,8 +17,8 @@ public static class MauiProgram
         // render.
         builder.Services.AddMauiBlazorWebView();
         // Every service here is a singleton, so session state and clients are shared across the
-        // whole app lifetime.
-        builder.Services.AddSingleton<MainPage>();
+        // whole app lifetime; only the page is made anew for each window.
+        builder.Services.AddTransient<MainPage>();
         builder.Services.AddSingleton<MobileSession>();
         builder.Services.AddSingleton<MobileConnectionProfileStore>();
         builder.Services.AddSingleton<MobileAuthService>();

@@ -15,11 +15,7 @@ public class LoginView : ComponentBase
     [Inject] private MobileConnectionProfileStore Connections { get; set; } = default!;
     [Inject] private MobileAuthService Auth { get; set; } = default!;
 
-    private readonly LoginForm _form = new()
-    {
-        Username = "admin",
-        Password = "admin"
-    };
+    private readonly LoginForm _form = new();
 
     private bool _busy;
     private bool _showConnections;

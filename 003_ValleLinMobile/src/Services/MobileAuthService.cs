@@ -111,8 +111,9 @@ public sealed class MobileAuthService
         try
         {
             // Restore skips the readiness handshake, so an unreachable server lands in the catch
-            // below and clears the token.
-            using var http = CreateClient(NormalizeServerUrl(serverUrl));
+            // below and clears the token. The session keeps the normalized URL the client uses.
+            serverUrl = NormalizeServerUrl(serverUrl);
+            using var http = CreateClient(serverUrl);
             http.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
             var currentUser = await new AuthApiClient(http).GetCurrentUserAsync();
             _session.SignIn(

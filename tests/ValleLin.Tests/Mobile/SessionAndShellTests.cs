@@ -2,6 +2,7 @@ using Bunit;
 using Microsoft.Maui.Storage;
 using ValleLin.Mobile.Components;
 using ValleLin.Mobile.Services;
+using Window = Microsoft.Maui.Controls.Window;
 
 namespace ValleLin.Tests.Mobile;
 
@@ -59,7 +60,10 @@ public sealed class SessionAndShellTests : MobileTest
     public void Sign_in_needs_every_field(string blank)
     {
         var cut = Render<LoginView>();
+        Assert.Equal(("", ""), (cut.Find("#username").GetAttribute("value"), cut.Find("#password").GetAttribute("value")));
         cut.Find("#api-url").Pick(Api.BaseUrl);
+        cut.Find("#username").Pick("supervisor");
+        cut.Find("#password").Pick("supervisor123");
         cut.Find(blank).Pick(" ");
         cut.Find("form").Send();
 
@@ -88,6 +92,18 @@ public sealed class SessionAndShellTests : MobileTest
     }
 
     [Fact]
+    public async Task Restore_from_an_older_builds_entry_keeps_the_url_it_reached()
+    {
+        Preferences.Default.Set("storm_server_url", Api.BaseUrl.Replace("http://", "HTTP://"));
+        await SecureStorage.Default.SetAsync("storm.mobile.jwt", "stored-token");
+        Api.On("GET api/auth/me", new { userId = 4, username = "operator" });
+
+        await Get<MobileAuthService>().RestoreSessionAsync();
+
+        Assert.Equal((true, Api.BaseUrl), (Session.IsAuthenticated, Session.ServerUrl));
+    }
+
+    [Fact]
     public async Task Sign_out_drops_the_token_and_returns_to_login()
     {
         var cut = Launch("inventory.view");
@@ -97,6 +113,16 @@ public sealed class SessionAndShellTests : MobileTest
         cut.WaitForElement(".desktop-login-screen");
         Assert.False(Session.IsAuthenticated);
         Assert.Null(await SecureStorage.Default.GetAsync("storm.mobile.jwt"));
+    }
+
+    [Fact]
+    public void Each_window_gets_a_main_page_of_its_own()
+    {
+        var app = Get<Microsoft.Maui.IApplication>();
+        var first = (Window)app.CreateWindow(null);
+        var second = (Window)app.CreateWindow(null);
+
+        Assert.Equal((first, second), (first.Page!.Parent, second.Page!.Parent));
     }
 
     [Fact]
