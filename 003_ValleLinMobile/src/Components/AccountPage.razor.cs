@@ -275,7 +275,7 @@ public class AccountPage : ComponentBase
         builder.AddAttribute(23, "type", "button");
         builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(SaveProfileAsync)));
         // Saving requires a non-blank PIN; the other profile fields may be empty.
-        builder.AddAttribute(25, "disabled", _busy || string.IsNullOrWhiteSpace(_profileCurrentPin));
+        builder.AddAttribute(25, "disabled", _busy || _pictureBusy || string.IsNullOrWhiteSpace(_profileCurrentPin));
         AddIcon(builder, 26, "save");
         builder.AddMarkupContent(28, " Save profile ");
         builder.CloseElement();
@@ -504,8 +504,9 @@ public class AccountPage : ComponentBase
 
     private async Task SaveProfileAsync()
     {
-        // Also guards against a second tap landing while a save is still running.
-        if (_profile is null || _busy) return;
+        // Also guards against a second tap landing while a save or a picture change is still
+        // running, since both send the same profile version.
+        if (_profile is null || _busy || _pictureBusy) return;
         _busy = true;
         SetMessage(string.Empty, false);
         try
@@ -596,7 +597,7 @@ public class AccountPage : ComponentBase
 
     /// <summary>
     /// Picture work uses its own _pictureBusy flag, so the text forms stay editable during an
-    /// upload. The guard still refuses while a form action holds _busy.
+    /// upload, though Save profile waits for it. The guard still refuses while a form action holds _busy.
     /// </summary>
     private async Task UpdateProfilePictureAsync(InputFileChangeEventArgs args)
     {

@@ -283,6 +283,8 @@ public class InventoryTransferSheet : ComponentBase
         try
         {
             var bins = await Api.GetLocationBinsAsync(locationId);
+            // A location chosen while the lookup ran wins; this late answer is dropped.
+            if (_destinationLocationId != locationId) return;
             // Sort order is default bin first, then SortOrder, then BinCode ignoring case, so the
             // default option leads the list.
             _bins = bins.Where(bin => bin.IsActive).OrderByDescending(bin => bin.IsDefault).ThenBy(bin => bin.SortOrder)

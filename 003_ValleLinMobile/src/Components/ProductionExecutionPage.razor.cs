@@ -33,6 +33,7 @@ public class ProductionExecutionPage : ComponentBase, IDisposable
     private string? _error;
     private bool _lineInventoryOpen;
     private bool _lineInventoryLoading;
+    private int _lineInventoryLoadingOrderId;
     private ProductionLineInventorySnapshot? _lineInventory;
     private ProductionLineInventoryAssignment? _lineInventoryDetail;
     private string? _lineInventoryError;
@@ -1529,11 +1530,12 @@ public class ProductionExecutionPage : ComponentBase, IDisposable
         LoadLineInventoryAsync(_selectedOrder?.ProductionOrderId ?? _lineInventory?.ProductionOrderId ?? 0);
 
     /// <summary>
-    /// Loads the inventory snapshot for one order. A call made while a load is running is dropped.
+    /// Loads the inventory snapshot for one order. A call for the same order made while its load
+    /// is running is dropped.
     /// </summary>
     private async Task LoadLineInventoryAsync(int productionOrderId)
     {
-        if (_lineInventoryLoading)
+        if (_lineInventoryLoading && _lineInventoryLoadingOrderId == productionOrderId)
         {
             return;
         }
@@ -1548,6 +1550,7 @@ public class ProductionExecutionPage : ComponentBase, IDisposable
                 _lineInventoryDetail.LocationId,
                 _lineInventoryDetail.BinId);
         _lineInventoryLoading = true;
+        _lineInventoryLoadingOrderId = productionOrderId;
         _lineInventoryError = null;
         try
         {
@@ -1572,7 +1575,8 @@ public class ProductionExecutionPage : ComponentBase, IDisposable
         }
         finally
         {
-            _lineInventoryLoading = false;
+            // An older order's load ending leaves the newer load's flag alone.
+            if (_lineInventoryLoadingOrderId == productionOrderId) _lineInventoryLoading = false;
         }
     }
 
