@@ -597,7 +597,8 @@ public class AccountPage : ComponentBase
 
     /// <summary>
     /// Picture work uses its own _pictureBusy flag, so the text forms stay editable during an
-    /// upload, though Save profile waits for it. The guard still refuses while a form action holds _busy.
+    /// upload, though Save profile waits for it. The guard still refuses while a form action holds
+    /// _busy.
     /// </summary>
     private async Task UpdateProfilePictureAsync(InputFileChangeEventArgs args)
     {
