@@ -35,7 +35,7 @@ public sealed class DateTimeDisplayService
     {
         // Only the literal "true" in any case turns the zone suffix on; missing or other values
         // mean off.
-        var showZoneSettingUsesTrueSemantics = string.Equals(
+        var showZoneSuffix = string.Equals(
             settings.GetSetting(ShowZoneSettingKey),
             "true",
             StringComparison.OrdinalIgnoreCase);
@@ -44,7 +44,7 @@ public sealed class DateTimeDisplayService
         if (!TryConfigure(
                 settings.GetSetting(SettingKey),
                 settings.GetSetting(FormatSettingKey),
-                showZoneSettingUsesTrueSemantics,
+                showZoneSuffix,
                 out _))
         {
             Mode = LocalMode;

@@ -13,7 +13,7 @@ public class LocationApiClient : ApiClientBase, ILocationRepository
 
     public Location GetById(int id) => Get<Location>($"api/locations/{id}");
     public List<Location> GetAll() => GetList<Location>("api/locations/all");
-    public List<Location> GetAllActive( ) => GetList<Location>("api/locations");
+    public List<Location> GetAllActive() => GetList<Location>("api/locations");
 
     /// <summary>
     /// Copies the id and each environment and role field from the response, because the server may

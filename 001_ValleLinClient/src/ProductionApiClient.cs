@@ -20,8 +20,8 @@ public class ProductionApiClient : ApiClientBase, IProductionRepository
     public ProductionOrder? GetById(int id)
         => Get<ProductionOrder>($"api/production/{id}");
 
-    public ProductionOrder? GetByDocNum(int num)
-        => Get<ProductionOrder>($"api/production/by-docnum/{num}");
+    public ProductionOrder? GetByDocNum(int docNum)
+        => Get<ProductionOrder>($"api/production/by-docnum/{docNum}");
 
     /// <summary>
     /// Only the code is escaped. The qty is formatted with the invariant culture, so a culture that
@@ -62,7 +62,7 @@ public class ProductionApiClient : ApiClientBase, IProductionRepository
             dateField = "order";
         }
 
-        var url = $"api/production/search-advanced?";
+        var url = "api/production/search-advanced?";
         if (!string.IsNullOrEmpty(itemCode)) url += $"itemCode={Uri.EscapeDataString(itemCode)}&";
         if (docNum.HasValue) url += $"docNum={docNum.Value}&";
         if (!string.IsNullOrWhiteSpace(status)) url += $"status={Uri.EscapeDataString(status)}&";

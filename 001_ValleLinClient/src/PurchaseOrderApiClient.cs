@@ -19,8 +19,8 @@ public class PurchaseOrderApiClient : ApiClientBase, IPurchaseOrderRepository
     public PurchaseOrder? GetById(int id)
         => Get<PurchaseOrder>($"api/purchase-orders/{id}");
 
-    public PurchaseOrder? GetByPoNumber(int num)
-        => Get<PurchaseOrder>($"api/purchase-orders/by-number/{num}");
+    public PurchaseOrder? GetByPoNumber(int poNumber)
+        => Get<PurchaseOrder>($"api/purchase-orders/by-number/{poNumber}");
 
     public List<PurchaseOrder> Search(string query, string? status = null,
         DateTime? fromDate = null, DateTime? toDate = null)

@@ -13,11 +13,11 @@ public sealed class ApplicationChangeTransportSessionFence
 
     public ApplicationChangeTransportSession Observe(int? userId, string? credentialIdentity)
     {
-        var identity = userId is > 0 ? userId : null;
+        var signedInUserId = userId is > 0 ? userId : null;
         var credential = string.IsNullOrWhiteSpace(credentialIdentity) ? null : credentialIdentity;
         // A credential without a signed-in user is dropped, so every anonymous observation counts
         // as the same session.
-        if (!identity.HasValue)
+        if (!signedInUserId.HasValue)
         {
             credential = null;
         }
@@ -26,10 +26,10 @@ public sealed class ApplicationChangeTransportSessionFence
         {
             // The revision only moves when the user or credential changes; the first call always
             // counts as a change, so revision starts at 1.
-            if (!_initialized || _userId != identity || !string.Equals(_credentialIdentity, credential, StringComparison.Ordinal))
+            if (!_initialized || _userId != signedInUserId || !string.Equals(_credentialIdentity, credential, StringComparison.Ordinal))
             {
                 _initialized = true;
-                _userId = identity;
+                _userId = signedInUserId;
                 _credentialIdentity = credential;
                 _revision++;
             }

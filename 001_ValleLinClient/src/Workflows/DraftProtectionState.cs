@@ -18,7 +18,7 @@ public sealed class DraftProtectionState
                 for (var index = _leases.Count - 1; index >= 0; index--)
                 {
                     var lease = _leases[index];
-                    if (IsDirtyUnsafe(lease.IsDirty))
+                    if (IsDirtySafe(lease.IsDirty))
                     {
                         return lease.Snapshot;
                     }
@@ -73,7 +73,7 @@ public sealed class DraftProtectionState
         Changed?.Invoke();
     }
 
-    private static bool IsDirtyUnsafe(Func<bool>? isDirty)
+    private static bool IsDirtySafe(Func<bool>? isDirty)
     {
         try
         {

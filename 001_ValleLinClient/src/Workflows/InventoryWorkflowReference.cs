@@ -17,7 +17,7 @@ public static class InventoryWorkflowReference
         var commandType = command.GetType().Name;
         if (!commandType.EndsWith("Command", StringComparison.Ordinal))
             throw new ArgumentException(
-                $"Workflow command type '{commandType}' does not end in '{"Command"}'.",
+                $"Workflow command type '{commandType}' does not end in 'Command'.",
                 nameof(command));
 
         // Strips the trailing "Command" suffix and appends the trimmed key, so a type named

@@ -56,26 +56,26 @@ public static class ProductionOrderUomScaling
         var targetUom = sourceUom;
         // The source unit itself sets the baseline, so only candidates strictly larger than it
         // qualify.
-        var smallestExactFactor = getFactor(sourceUom, sourceUom, null) ?? 1m;
+        var targetFactor = getFactor(sourceUom, sourceUom, null) ?? 1m;
         foreach (var candidate in family)
         {
             if (!registered.Contains(candidate))
                 continue;
 
             // The factor specific to the capacity item is tried first, then the generic one.
-            var factorAcrossCapacitySet = getFactor(candidate, sourceUom, capacityItemId)
-                                          ?? getFactor(candidate, sourceUom, null);
+            var candidateFactor = getFactor(candidate, sourceUom, capacityItemId)
+                                  ?? getFactor(candidate, sourceUom, null);
             // A candidate must fit within the largest package, allowing a small tolerance for
             // rounding; it must also exceed the best factor found so far.
-            if (factorAcrossCapacitySet is null || factorAcrossCapacitySet <= 0m ||
-                factorAcrossCapacitySet > packageCapacityInSource + 0.000001m ||
-                factorAcrossCapacitySet <= smallestExactFactor)
+            if (candidateFactor is null || candidateFactor <= 0m ||
+                candidateFactor > packageCapacityInSource + 0.000001m ||
+                candidateFactor <= targetFactor)
             {
                 continue;
             }
 
             targetUom = candidate;
-            smallestExactFactor = factorAcrossCapacitySet.Value;
+            targetFactor = candidateFactor.Value;
         }
 
         if (string.Equals(targetUom, sourceUom, StringComparison.OrdinalIgnoreCase))
