@@ -52,7 +52,7 @@ namespace ValleLin.Core.Helpers
         public static void ConfigureDefault(string precision)
         {
             // Any text that does not parse as an int, null included, resets the default.
-            int? parsed = int.TryParse(precision, out int v) ? v : (int?)null;
+            int? parsed = int.TryParse(precision, out int v) ? v : null;
             ConfigureDefault(parsed);
         }
 

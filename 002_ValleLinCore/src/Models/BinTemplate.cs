@@ -156,14 +156,14 @@ public class BinTemplate
                 string repeatLabel = repeatValues[r];
                 // The prefix is joined with no separator. With Prefix "R" and section "A" this
                 // gives "RA-"; with one group, just "R".
-                string repeatSep = repeats > 1 ? effectivePrefix + repeatLabel + sep : effectivePrefix;
+                string groupPrefix = repeats > 1 ? effectivePrefix + repeatLabel + sep : effectivePrefix;
                 for (int cell = 0; cell < cellsPerGroup; cell++)
                 {
                     // Numbers continue across groups: with 6 cells per group, group 1 starts at
                     // start + 6.
                     int num = seqStart + (r * cellsPerGroup) + cell;
                     string numStr = seqPad > 0 ? num.ToString().PadLeft(seqPad, '0') : num.ToString();
-                    codes.Add(repeatSep + numStr);
+                    codes.Add(groupPrefix + numStr);
                 }
             }
             return codes;
@@ -175,7 +175,7 @@ public class BinTemplate
         var depths = BuildAxisValues(d, DepthSeq, DepthStart, DepthZeroPad);
 
         // Depth above 1 forces a depth segment even when NamingStyle is "HW" or "WH".
-        bool isHWD = d > 1
+        bool includeDepth = d > 1
             || string.Equals(NamingStyle, "HWD", StringComparison.OrdinalIgnoreCase)
             || string.Equals(NamingStyle, "WHD", StringComparison.OrdinalIgnoreCase);
         bool isWH = string.Equals(NamingStyle, "WH", StringComparison.OrdinalIgnoreCase)
@@ -186,7 +186,7 @@ public class BinTemplate
         for (int r = 0; r < repeats; r++)
         {
             string repeatLabel = repeatValues[r];
-            string repeatSep = repeats > 1 ? effectivePrefix + repeatLabel + sep : effectivePrefix;
+            string groupPrefix = repeats > 1 ? effectivePrefix + repeatLabel + sep : effectivePrefix;
 
             if (isWH)
             {
@@ -194,11 +194,11 @@ public class BinTemplate
                 foreach (var wVal in widths)
                     foreach (var hVal in heights)
                     {
-                        if (isHWD)
+                        if (includeDepth)
                             foreach (var dVal in depths)
-                                allCodes.Add(repeatSep + wVal + sep + hVal + sep + dVal);
+                                allCodes.Add(groupPrefix + wVal + sep + hVal + sep + dVal);
                         else
-                            allCodes.Add(repeatSep + wVal + sep + hVal);
+                            allCodes.Add(groupPrefix + wVal + sep + hVal);
                     }
             }
             else
@@ -207,11 +207,11 @@ public class BinTemplate
                 foreach (var hVal in heights)
                     foreach (var wVal in widths)
                     {
-                        if (isHWD)
+                        if (includeDepth)
                             foreach (var dVal in depths)
-                                allCodes.Add(repeatSep + hVal + sep + wVal + sep + dVal);
+                                allCodes.Add(groupPrefix + hVal + sep + wVal + sep + dVal);
                         else
-                            allCodes.Add(repeatSep + hVal + sep + wVal);
+                            allCodes.Add(groupPrefix + hVal + sep + wVal);
                     }
             }
         }
@@ -298,7 +298,7 @@ public class BinTemplate
             ? BuildAxisValues(repeats, RepeatSeq, RepeatStart, RepeatZeroPad)
             : new List<string> { "" };
 
-        bool isHWD = d > 1
+        bool includeDepth = d > 1
             || string.Equals(NamingStyle, "HWD", StringComparison.OrdinalIgnoreCase)
             || string.Equals(NamingStyle, "WHD", StringComparison.OrdinalIgnoreCase);
         bool isWH = string.Equals(NamingStyle, "WH", StringComparison.OrdinalIgnoreCase)
@@ -316,7 +316,7 @@ public class BinTemplate
         for (int r = 0; r < repeats; r++)
         {
             string repeatLabel = repeatValues[r];
-            string repeatSep = repeats > 1 ? pfx + repeatLabel + sep : pfx;
+            string groupPrefix = repeats > 1 ? pfx + repeatLabel + sep : pfx;
 
             var groupLayers = new List<List<BinGridRow>>(d);
             for (int dk = 0; dk < d; dk++)
@@ -349,25 +349,24 @@ public class BinTemplate
                             int total = cellsPerGroup * repeats;
                             // Same pad width rule as GenerateBinCodes, so preview codes match the
                             // generated ones.
-                            int pad2 = SequentialZeroPad
+                            int seqPad = SequentialZeroPad
                                 ? Math.Max(SequentialStart?.Length ?? 0, (baseStart + total - 1).ToString().Length)
                                 : 0;
                             int num = baseStart + seqOffset;
-                            string numStr = pad2 > 0 ? repeatSep + num.ToString().PadLeft(pad2, '0')
-                                                     : repeatSep + num.ToString();
-                            fullCode = numStr;
+                            fullCode = seqPad > 0 ? groupPrefix + num.ToString().PadLeft(seqPad, '0')
+                                                  : groupPrefix + num.ToString();
                         }
                         else if (isWH)
                         {
-                            fullCode = isHWD
-                                ? repeatSep + widths[j] + sep + heights[i] + sep + depths[dk]
-                                : repeatSep + widths[j] + sep + heights[i];
+                            fullCode = includeDepth
+                                ? groupPrefix + widths[j] + sep + heights[i] + sep + depths[dk]
+                                : groupPrefix + widths[j] + sep + heights[i];
                         }
                         else
                         {
-                            fullCode = isHWD
-                                ? repeatSep + heights[i] + sep + widths[j] + sep + depths[dk]
-                                : repeatSep + heights[i] + sep + widths[j];
+                            fullCode = includeDepth
+                                ? groupPrefix + heights[i] + sep + widths[j] + sep + depths[dk]
+                                : groupPrefix + heights[i] + sep + widths[j];
                         }
                         cells.Add(fullCode);
                     }

@@ -197,7 +197,7 @@ public sealed class ManualInventoryIssueLineCommand
     /// The double upper bound is about decimal.MaxValue, so only the floor matters in practice.
     /// Zero, negatives and anything below 0.0001 fail validation.
     /// </summary>
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     [Required]
@@ -222,7 +222,7 @@ public sealed class ManualIssueLotAllocationCommand
 {
     [Range(1,int.MaxValue)]public int LotId {get; set;}
     [Range(1,int.MaxValue)]public int LocationId {get; set;}
-    [Range(0.0001,7.9228162514264337593543950335E+28)]public decimal Quantity {get; set;}
+    [Range(0.0001,(double)decimal.MaxValue)]public decimal Quantity {get; set;}
     [Range(1,int.MaxValue)]public int ExpectedLotVersion {get; set;}
 }
 
@@ -263,7 +263,7 @@ public sealed class ManualInventoryTransferLineCommand
 public sealed class ManualTransferLotAllocationCommand
 {
     [Range(1,int.MaxValue)]public int LotId {get; set;}
-    [Range(0.0001,7.9228162514264337593543950335E+28)]public decimal Quantity {get; set;}
+    [Range(0.0001,(double)decimal.MaxValue)]public decimal Quantity {get; set;}
     [Range(1,int.MaxValue)]public int ExpectedLotVersion {get; set;}
 }
 
@@ -271,7 +271,7 @@ public sealed class SplitInventoryLotCommand : InventoryIdempotentCommand
 {
     [Range(1,int.MaxValue)] public int SourceLotId {get; set;}
     [Range(1,int.MaxValue)] public int ExpectedLotVersion {get; set;}
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
     /// <summary>
     /// Required also rejects whitespace-only text, so the default "" always fails and a remark must
@@ -323,7 +323,7 @@ public sealed class ManualInventoryReceiptLineCommand
     [Required]
     public ItemLot Lot {get; set;}=new();
 
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     public string? ReasonDetail {get; set;}
@@ -342,7 +342,7 @@ public sealed class ChangeLotQualityStatusSelection
     [Range(1, int.MaxValue)] public int LotId {get; set;}
     [Range(1, int.MaxValue)] public int ExpectedLotVersion {get; set;}
     /// <summary>Null means the full quantity on hand. A positive value changes a verified partial quantity.</summary>
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal? Quantity {get; set;}
 }
 
@@ -362,13 +362,13 @@ public sealed class PurchaseOrderReceiptLineCommand
     /// <summary>
     /// Null skips the check and zero is allowed, so a receipt line may carry a zero actual cost.
     /// </summary>
-    [Range(0,7.9228162514264337593543950335E+28)]
+    [Range(0,(double)decimal.MaxValue)]
     public decimal? ActualUnitCost {get; set;}
 
     [Required]
     public ItemLot Lot {get; set;}=new();
 
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     /// <summary>
@@ -424,7 +424,7 @@ public sealed class StageProductionLotAllocationCommand
     [Range(1,int.MaxValue)]
     public int LotId {get; set;}
 
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     /// <summary>Version observed on the pick screen. A changed lot is not staged until reviewed.</summary>
@@ -440,7 +440,7 @@ public sealed class ProductionMaterialIssueLineCommand
     [Range(1,int.MaxValue)]
     public int ItemId {get; set;}
 
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     public string UomCode {get; set;}="ea";
@@ -458,7 +458,7 @@ public sealed class ProductionLotAllocationCommand
 {
     [Range(1,int.MaxValue)] public int LotId {get; set;}
     [Range(1,int.MaxValue)] public int LocationId {get; set;}
-    [Range(0.0001,7.9228162514264337593543950335E+28)] public decimal Quantity {get; set;}
+    [Range(0.0001,(double)decimal.MaxValue)] public decimal Quantity {get; set;}
     [Range(1,int.MaxValue)] public int ExpectedLotVersion {get; set;}
 }
 
@@ -470,13 +470,13 @@ public sealed class ProductionCompletionCommand : InventoryWorkflowCommand
     /// <summary>
     /// A completion must report a positive produced quantity.
     /// </summary>
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal ProducedQuantity {get; set;}
 
     /// <summary>
     /// Unlike ProducedQuantity, zero is valid here, so a run may report no rejects.
     /// </summary>
-    [Range(0d,7.9228162514264337593543950335E+28)]
+    [Range(0d,(double)decimal.MaxValue)]
     public decimal RejectedQuantity {get; set;}
 
     [Required]
@@ -564,7 +564,7 @@ public sealed class LoadProductionLotAllocationCommand
     [Range(1,int.MaxValue)]
     public int LotId {get; set;}
 
-    [Range(0.0001,7.9228162514264337593543950335E+28)]
+    [Range(0.0001,(double)decimal.MaxValue)]
     public decimal Quantity {get; set;}
 
     [Range(1,int.MaxValue)]

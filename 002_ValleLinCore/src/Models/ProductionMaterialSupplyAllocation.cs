@@ -14,5 +14,5 @@ public sealed class ProductionMaterialSupplyAllocation
     public string PhysicalItemCode { get; set; } = string.Empty;
     public decimal QuantityBase { get; set; }
     public string BaseUomCode { get; set; } = string.Empty;
-    public System.DateTime? AvailableDate { get; set; }
+    public DateTime? AvailableDate { get; set; }
 }

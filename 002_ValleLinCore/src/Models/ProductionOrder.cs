@@ -197,9 +197,9 @@ namespace ValleLin.Core.Models
         /// </summary>
         public static string Normalize(string value)
         {
-            string text = value?.Trim();
-            return string.Equals(text, OnReport, StringComparison.OrdinalIgnoreCase) ? OnReport :
-                string.Equals(text, OnClose, StringComparison.OrdinalIgnoreCase) ? OnClose : Manual;
+            string trimmed = value?.Trim();
+            return string.Equals(trimmed, OnReport, StringComparison.OrdinalIgnoreCase) ? OnReport :
+                string.Equals(trimmed, OnClose, StringComparison.OrdinalIgnoreCase) ? OnClose : Manual;
         }
 
         /// <summary>

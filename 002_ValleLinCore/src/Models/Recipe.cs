@@ -14,7 +14,7 @@ public class Recipe
     /// The upper bound is decimal.MaxValue expressed as a double, so in practice only the lower
     /// bound rejects values: zero and negatives fail.
     /// </summary>
-    [Range(0.0001, 7.922816251426434e+28, ErrorMessage = "YieldQty must be greater than zero.")]
+    [Range(0.0001, (double)decimal.MaxValue, ErrorMessage = "YieldQty must be greater than zero.")]
     public decimal YieldQty { get; set; }
     public string BomType { get; set; } = "Production";
     public string? Notes { get; set; }

@@ -15,7 +15,7 @@ public class RecurringConsumptionRule
 
     public int? LocationId { get; set; }
 
-    [Range(0.0001, 7.922816251426434e+28, ErrorMessage = "QtyPerInterval must be greater than zero.")]
+    [Range(0.0001, (double)decimal.MaxValue, ErrorMessage = "QtyPerInterval must be greater than zero.")]
     public decimal QtyPerInterval { get; set; }
 
     [Required(AllowEmptyStrings = false, ErrorMessage = "UomCode is required.")]

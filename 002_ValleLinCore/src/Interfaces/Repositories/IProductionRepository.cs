@@ -27,7 +27,7 @@ namespace ValleLin.Core.Interfaces.Repositories
         /// <summary>
         /// qtyToMake scales the recipe into a new order template.
         /// </summary>
-        Models.ProductionOrder CreateTemplateFromRecipe(string recipeItemCode, decimal qtyToMake);
+        ProductionOrder CreateTemplateFromRecipe(string recipeItemCode, decimal qtyToMake);
 
         /// <summary>
         /// Resolves generic items in the order to matching child items.
