@@ -83,12 +83,12 @@ public class MainActivity : MauiAppCompatActivity
 
             Rect visibleFrame = new();
             root.GetWindowVisibleDisplayFrame(visibleFrame);
-            var locationInWindow = new int[2];
-            webView.GetLocationOnScreen(locationInWindow);
+            var locationOnScreen = new int[2];
+            webView.GetLocationOnScreen(locationOnScreen);
 
             // Clamps the visible frame to the WebView's own bounds, in WebView-relative pixels.
-            var top = Math.Max(0, visibleFrame.Top - locationInWindow[1]);
-            var bottom = Math.Min(webView.Height, visibleFrame.Bottom - locationInWindow[1]);
+            var top = Math.Max(0, visibleFrame.Top - locationOnScreen[1]);
+            var bottom = Math.Min(webView.Height, visibleFrame.Bottom - locationOnScreen[1]);
             // An empty or inverted range means the WebView is fully covered; the page keeps its
             // last values.
             if (bottom <= top)
@@ -98,14 +98,13 @@ public class MainActivity : MauiAppCompatActivity
 
             // Converts physical pixels to CSS pixels, e.g. 900 px at density 2.5 gives 360.
             var density = webView.Resources?.DisplayMetrics?.Density ?? 1f;
-            var viewTop = top / density;
-            // Despite the name, this is the visible height, passed first; the offset from the top
-            // is passed second.
-            var viewBottom = (bottom - top) / density;
+            var offsetTop = top / density;
+            // The visible height is passed first, the offset from the top second.
+            var visibleHeight = (bottom - top) / density;
             // Invariant formatting keeps a dot as the decimal separator so the script parses in
             // any locale.
             var script = FormattableString.Invariant(
-                $"window.stormMobileKeyboard?.setNativeViewport({viewBottom:0.###}, {viewTop:0.###});");
+                $"window.stormMobileKeyboard?.setNativeViewport({visibleHeight:0.###}, {offsetTop:0.###});");
             webView.EvaluateJavascript(script, null);
         }
 

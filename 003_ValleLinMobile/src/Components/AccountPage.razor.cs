@@ -94,7 +94,7 @@ public class AccountPage : ComponentBase
         builder.AddAttribute(15, "type", "button");
         // The whole page can be reloaded from here. A reload overwrites unsaved email, phone and
         // notification edits with server values.
-        builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(LoadAsync)));
+        builder.AddAttribute(16, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, LoadAsync));
         builder.AddAttribute(17, "disabled", _loading || _busy);
         builder.AddAttribute(18, "aria-label", "Refresh account");
         AddIcon(builder, 19, "refresh");
@@ -118,7 +118,7 @@ public class AccountPage : ComponentBase
             builder.AddMarkupContent(28, " ");
             builder.OpenElement(29, "button");
             builder.AddAttribute(30, "type", "button");
-            builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(LoadAsync)));
+            builder.AddAttribute(31, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, LoadAsync));
             builder.AddContent(32, "Try again");
             builder.CloseElement();
             builder.CloseElement();
@@ -220,7 +220,7 @@ public class AccountPage : ComponentBase
             builder.OpenElement(31, "button");
             builder.AddAttribute(32, "class", "profile-picture-remove");
             builder.AddAttribute(33, "type", "button");
-            builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(RemoveProfilePictureAsync)));
+            builder.AddAttribute(34, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, RemoveProfilePictureAsync));
             builder.AddAttribute(35, "disabled", _busy || _pictureBusy);
             builder.AddAttribute(36, "aria-label", "Remove profile picture");
             AddIcon(builder, 37, "delete");
@@ -273,7 +273,7 @@ public class AccountPage : ComponentBase
         builder.OpenElement(21, "button");
         builder.AddAttribute(22, "class", "account-primary-button");
         builder.AddAttribute(23, "type", "button");
-        builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(SaveProfileAsync)));
+        builder.AddAttribute(24, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, SaveProfileAsync));
         // Saving requires a non-blank PIN; the other profile fields may be empty.
         builder.AddAttribute(25, "disabled", _busy || _pictureBusy || string.IsNullOrWhiteSpace(_profileCurrentPin));
         AddIcon(builder, 26, "save");

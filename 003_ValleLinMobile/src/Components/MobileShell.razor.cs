@@ -220,12 +220,12 @@ public class MobileShell : ComponentBase, IDisposable
     {
         try
         {
-            // If the setting cannot be fetched or read, the catch applies a default of 4.
+            // If the setting cannot be fetched or read, the catch applies the default precision.
             QuantityPrecisionHelper.ConfigureDefault(await Api.GetAppSettingAsync("Inventory_DefaultQuantityPrecision"));
         }
         catch
         {
-            QuantityPrecisionHelper.ConfigureDefault(4);
+            QuantityPrecisionHelper.ConfigureDefault(QuantityPrecisionHelper.DefaultPrecision);
         }
     }
 
